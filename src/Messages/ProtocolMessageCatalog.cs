@@ -18,6 +18,8 @@ namespace eIDSigner.Shared.Messages
             yield return typeof(SignCertificatesCancelledMessage);
             yield return typeof(SignRequestMessage);
             yield return typeof(WaitForLockMessage);
+            yield return typeof(WaitForLockFinishedMessage);
+            yield return typeof(WaitForLockCancelledMessage);
             yield return typeof(SignatureDataMessage);
             yield return typeof(SignatureCancelledMessage);
             yield return typeof(FinishedMessage);
