@@ -16,17 +16,12 @@ namespace eIDSigner.Shared.Tests
         public bool Secure = true;
         public readonly Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public byte[] Body;
-        public string ContentType;
 
         public bool IsSecure() => Secure;
 
         public void AddHeader(string name, string value) => Headers[name] = value;
 
-        public void SetBody(byte[] body, string contentType)
-        {
-            Body = body;
-            ContentType = contentType;
-        }
+        public void SetBody(byte[] body, string contentType) => Body = body;
 
         public string GetHeaderValue(string name) => Headers.TryGetValue(name, out var value) ? value : null;
 
