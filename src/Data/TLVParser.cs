@@ -76,6 +76,12 @@ namespace eIDSigner.Shared.Data
                 // Step over last length byte
                 i++;
 
+                // A length that overflows to a negative value would move the reader backwards.
+                if (length < 0)
+                {
+                    throw new ApplicationException("Invalid field length for tag: " + k);
+                }
+
                 // Tag 0 is treated as padding and skipped.
                 if (k == 0)
                 {
@@ -89,9 +95,9 @@ namespace eIDSigner.Shared.Data
                     continue;
                 }
 
-                // Checked only for fields that are actually filled. Skipped tags can jump i past
-                // the end, which simply ends the loop.
-                if (length < 0 || i > file.Length || length > file.Length - i)
+                // The end is checked only for fields that are actually filled. Skipped tags can jump
+                // i past the end, which simply ends the loop.
+                if (i > file.Length || length > file.Length - i)
                 {
                     throw new ApplicationException("Invalid field length for tag: " + k);
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using eIDSigner.Shared.Data;
 using eIDSigner.Shared.Enums;
 using Xunit;
@@ -80,6 +81,17 @@ namespace eIDSigner.Shared.Tests
             Assert.Equal("Main Street 1", address.StreetAndNumber);
             Assert.Equal("1000", address.Zip);
             Assert.Equal("Brussels", address.Municipality);
+        }
+
+        [Fact]
+        public void SkippedTagWithANegativeLengthIsRefused()
+        {
+            // Length bytes that overflow to -6 would move the reader back to the tag it started from.
+            var file = new byte[] { 9, 0x8F, 0xFF, 0xFF, 0xFF, 0x7A };
+
+            var parse = Task.Run(() => Assert.Throws<ApplicationException>(() => TlvParser.Parse<Address>(file)));
+
+            Assert.True(parse.Wait(TimeSpan.FromSeconds(10)), "the parser did not stop");
         }
     }
 }
