@@ -35,10 +35,10 @@ namespace eIDSigner.Shared.Data
 
             foreach (var field in fields)
             {
-                var tLvField = field.GetCustomAttribute<TlvField>();
-                if (tLvField != null)
+                var tlvField = field.GetCustomAttribute<TlvField>();
+                if (tlvField != null)
                 {
-                    var id = tLvField.Value;
+                    var id = tlvField.Value;
                     HashSet<PropertyInfo> value;
                     if (!idToFieldInfoMap.TryGetValue(id, out value))
                     {
@@ -56,21 +56,21 @@ namespace eIDSigner.Shared.Data
             // byte is ignored.
             while (i < file.Length - 1)
             {
-                var k = file[i];
+                var tag = file[i];
                 i++;
 
-                var l = file[i];
+                var lengthByte = file[i];
                 // Length is base-128 with the high bit meaning that more bytes follow. Example:
                 // 0x81 0x05 gives (1 << 7) + 5 = 133.
-                var length = l & 0x7F;
-                while ((l & 0x80) == 0x80)
+                var length = lengthByte & 0x7F;
+                while ((lengthByte & 0x80) == 0x80)
                 {
                     i++;
                     // A length that keeps its continuation bit at the very end of the file indexes
                     // past the end and throws.
-                    l = file[i];
+                    lengthByte = file[i];
 
-                    length = (length << 7) + (l & 0x7F);
+                    length = (length << 7) + (lengthByte & 0x7F);
                 }
 
                 // Step over last length byte
@@ -79,17 +79,17 @@ namespace eIDSigner.Shared.Data
                 // A length that overflows to a negative value would move the reader backwards.
                 if (length < 0)
                 {
-                    throw new ApplicationException("Invalid field length for tag: " + k);
+                    throw new ApplicationException("Invalid field length for tag: " + tag);
                 }
 
                 // Tag 0 is treated as padding and skipped.
-                if (k == 0)
+                if (tag == 0)
                 {
                     i += length;
                     continue;
                 }
 
-                if (!idToFieldInfoMap.ContainsKey(k))
+                if (!idToFieldInfoMap.ContainsKey(tag))
                 {
                     i += length;
                     continue;
@@ -99,10 +99,10 @@ namespace eIDSigner.Shared.Data
                 // i past the end, which simply ends the loop.
                 if (i > file.Length || length > file.Length - i)
                 {
-                    throw new ApplicationException("Invalid field length for tag: " + k);
+                    throw new ApplicationException("Invalid field length for tag: " + tag);
                 }
 
-                foreach (var fieldInfo in idToFieldInfoMap[k])
+                foreach (var fieldInfo in idToFieldInfoMap[tag])
                 {
                     var data = new byte[length];
 
