@@ -10,8 +10,7 @@ namespace eIDSigner.Shared.Data.Converters
     {
         public override object Convert(byte[] value)
         {
-            var stringValue = BitConverter.ToString(value).ToUpper();
-            return stringValue;
+            return BitConverter.ToString(value).ToUpper();
         }
     }
 }
