@@ -56,14 +56,14 @@ namespace eIDSigner.Shared.Messages
         /// </summary>
         public SignatureDataMessage(byte[] signatureValue, byte[] signCertFile, byte[] citizenCaCertFile, byte[] rootCaCertFile)
         {
-            using (var message = new MemoryStream())
+            using (var stream = new MemoryStream())
             {
-                message.Write(signatureValue, 0, signatureValue.Length);
-                message.Write(signCertFile, 0, signCertFile.Length);
-                message.Write(citizenCaCertFile, 0, citizenCaCertFile.Length);
-                message.Write(rootCaCertFile, 0, rootCaCertFile.Length);
+                stream.Write(signatureValue, 0, signatureValue.Length);
+                stream.Write(signCertFile, 0, signCertFile.Length);
+                stream.Write(citizenCaCertFile, 0, citizenCaCertFile.Length);
+                stream.Write(rootCaCertFile, 0, rootCaCertFile.Length);
 
-                Body = message.ToArray();
+                Body = stream.ToArray();
 
                 SignatureValueSize = signatureValue.Length;
                 SignCertFileSize = signCertFile.Length;
